@@ -22,7 +22,7 @@ public class addon_iap : MonoBehaviour
 
 
     private void Awake() {
-        iap_interface = gameObject.AddComponent<addon_iap_xsolla>();
+        iap_interface = gameObject.AddComponent<addon_iap_xsolla_ralvaren>();
 
     }
     public void Initialize() {
@@ -49,7 +49,7 @@ public class addon_iap : MonoBehaviour
         restore_xsolla_time_count += Time.deltaTime;
 
         if(restore_xsolla_time_count >= RESTORE_XSOLLA_TIME) {
-            (iap_interface as addon_iap_xsolla).Restore_Xsolla_Item();
+            (iap_interface as addon_iap_xsolla_ralvaren).Restore_Xsolla_Item();
             restore_xsolla_time_count = 0f;
         }
 

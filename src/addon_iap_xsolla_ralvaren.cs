@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xsolla;
 using SimpleJSON_Ex;
 
-public class addon_iap_xsolla_ralvaren : MonoBehaviour
+public class addon_iap_xsolla_ralvaren : MonoBehaviour, IGarlicIapInterface
 {
     #region const
     //가입된 정보 쓰자
@@ -86,6 +86,27 @@ public class addon_iap_xsolla_ralvaren : MonoBehaviour
         {
             ins = this;
         }
+    }
+
+    void IGarlicIapInterface.initialize()
+    {
+        Restore_Xsolla_Item();
+    }
+
+    void IGarlicIapInterface.Purchase(data_iap_element product, Action success, Action failed)
+    {
+        onXsollaShop(sku => { if (success != null) success(); }, sku => { if (failed != null) failed(); });
+    }
+
+    // Prices from the product table, in the pay station's currency (CNY).
+    string IGarlicIapInterface.localizedPriceString(string name_withoutPrefix)
+    {
+        return Currency.CNY + " " + data.ins.iap[name_withoutPrefix].price.ToString("0.00");
+    }
+
+    decimal IGarlicIapInterface.localizedPrice(string name_withoutPrefix)
+    {
+        return data.ins.iap[name_withoutPrefix].price;
     }
 
     public string userId

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public static class MyDebug {
+    public static void Log(object message) {
+        Debug.Log(message);
+    }
+}

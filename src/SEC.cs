@@ -1,0 +1,2 @@
+public class SEC : SEC_unit {
+}

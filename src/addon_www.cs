@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class addon_www : MonoBehaviour {
+    public bool isConnected {
+        get { return Application.internetReachability != NetworkReachability.NotReachable; }
+    }
+}

@@ -1,0 +1,4 @@
+public class data_iap_element {
+    public string name;
+    public decimal price;
+}

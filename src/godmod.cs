@@ -1,0 +1,4 @@
+public class godmod {
+    public static godmod ins = new godmod();
+    public bool isGodmod = false;
+}
