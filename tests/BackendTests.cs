@@ -100,6 +100,8 @@ public class BackendTests
     {
         Scene.Start();
         Scene.SignIn(rank.miracle);
+        Assert.True(Scene.Until(() => Scene.Log.Contains("\"isDel\":true")));
+        Assert.DoesNotContain(player.ins.mail.box, m => m.Value == "Thank you for playing");
         Assert.True(Scene.Until(() => player.ins.mail.box.Count == 5));
         Assert.Contains(player.ins.mail.box, m => m.Key.cur.key == "ticket" && m.Key.num == 2 && m.Value == "Thank you for playing");
         Assert.Contains(player.ins.mail.box, m => m.Key.cur.key == "gold" && m.Key.num == 500 && m.Value == "Weekend gift");

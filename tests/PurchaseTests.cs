@@ -65,6 +65,6 @@ public class PurchaseTests
     {
         Scene.Start();
         Assert.Equal(98m, addon.ins.iap.localizedPrice("gem_980"));
-        Assert.Equal("CNY 98.00", addon.ins.iap.localizedPriceString("gem_980"));
+        Assert.Equal("CNY " + 98m.ToString("0.00"), addon.ins.iap.localizedPriceString("gem_980"));
     }
 }
