@@ -38,13 +38,18 @@ public class addon_ads_oneway : IGarlicInterstitialAdInterface
         OneWaySDK.onOneWaySDKDidFinishEvent += (placement, state) =>
         {
             Debug.Log("OneWaySDK Finished placement " + placement + "finish state is :" + state);
-            if (OnShowSuccess != null) OnShowSuccess();
+            if (state == "COMPLETED") { if (OnShowSuccess != null) OnShowSuccess(); }
+            else if (state == "SKIPPED") { if (OnShowSkipped != null) OnShowSkipped(); }
+            else if (OnShowFailed != null) OnShowFailed();
             addon.ins.ads.showing = false;
             Refresher.UI();
         };
         OneWaySDK.onOneWaySDKDidErrorEvent += (err, msg) =>
         {
             Debug.Log("OneWaySDK is err: " + err + ",message:" + msg);;
+            if (OnShowFailed != null) OnShowFailed();
+            addon.ins.ads.showing = false;
+            Refresher.UI();
         };
     }
 

@@ -125,8 +125,9 @@ public class addon_iap_xsolla_ralvaren : MonoBehaviour, IGarlicIapInterface
 
     private void onResponsePayload(string payload)
     {
-        if (_inproccess)
+        if (_inproccess || payload == null)
         {
+            ui.ins.loading.num_loadRequest--;
             return;
         }
 
@@ -203,7 +204,7 @@ public class addon_iap_xsolla_ralvaren : MonoBehaviour, IGarlicIapInterface
         {
             StringBuilder str = new StringBuilder();
             str.AppendFormat("Item Name : {0}\n Item Count : {1}", sku, quantity);
-            Debug.Log("str");
+            Debug.Log(str.ToString());
 
             //돈지불 결과 뭔가 성공 했다면 화살표 옆에 있는 ()callback에 등록해둔 함수 콜한다.
             //돈지불한 item에 따라 코인 주기뿐 아니라 이것저것 해줘야 한다.
@@ -339,6 +340,10 @@ public class addon_iap_xsolla_ralvaren : MonoBehaviour, IGarlicIapInterface
             }
             else  //실패, 쿨백 안해도 됨 이 함수들 쿨백 타임 아웃 안넘었으면 try again되니까 ㅋㅋ
             {
+                if (ralvarenFuncName.Equals("getXsollaPayLoad")) //failed before any web view: release the loading
+                {
+                    ui.ins.loading.num_loadRequest--;
+                }
                 closeWebView();
             }
         };

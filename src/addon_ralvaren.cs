@@ -77,6 +77,8 @@ public class addon_ralvaren : MonoBehaviour {
 			}						
 			act = null;
 		} 
+		else if (act != null)
+			act(responseStatusCode, resJson);
 	}
 
 	public void Result_Notice(int id, int responseStatusCode, string resJson) {
@@ -94,6 +96,8 @@ public class addon_ralvaren : MonoBehaviour {
 		else {
 			/* 응답값이 없으면 */
 			MyDebug.Log("Result() response fail 1");
+			if (act != null)
+				act(responseStatusCode, resJson);
 		}
     }
 
@@ -178,6 +182,8 @@ public class addon_ralvaren : MonoBehaviour {
                     if (show_interstitial_after_save)
                         addon.ins.admob_interstitial.ShowInterstitial();
                 }
+                else if (alert)
+                    ui.ins.alert.alert("alert_ralvaren_save_fail", true);
             }
 			else {
                 if (alert)
@@ -282,8 +288,11 @@ public class addon_ralvaren : MonoBehaviour {
 		    return;
 	    }
 
-		if(string.IsNullOrEmpty(player.ins.setting.gpgs_id) && !player.ins.setting.Check_GPGS_id(addon.ins.social.id) && alert)
-			ui.ins.alert.alert("alert_addon_gpgs_wrongId", true);
+		if(string.IsNullOrEmpty(player.ins.setting.gpgs_id) && !player.ins.setting.Check_GPGS_id(addon.ins.social.id)) {
+			if (alert)
+				ui.ins.alert.alert("alert_addon_gpgs_wrongId", true);
+			return;
+		}
 
 		json = new JSONClass();
 		json ["coupon"] = coupon;

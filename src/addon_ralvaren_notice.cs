@@ -35,7 +35,7 @@ public class addon_ralvaren_notice {
                     int reward_num =gift[id_string]["reward"][key_mail].AsInt;
                     player.ins.mail.Add(new CurNumPair(data.ins.currecny.Get_Dic(key_mail), reward_num), mail_message);
                 }
-                player.ins.www.last_gift_received = id;
+                player.ins.www.last_gift_received = Math.Max(id, player.ins.www.last_gift_received);
                 Refresher.UI();
             }
         }

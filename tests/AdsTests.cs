@@ -14,6 +14,15 @@ public class AdsTests
         Assert.True(Scene.Until(() => rewarded));
         Assert.Contains("OneWaySDK start to show placement", Scene.Log);
         Assert.False(addon.ins.ads.showing);
+
+        foreach (string result in new[] { "SKIPPED", "ERROR" })
+        {
+            OneWaySDK.result = result;
+            rewarded = false;
+            addon.ins.ads.Show(() => rewarded = true);
+            Assert.True(Scene.Until(() => !addon.ins.ads.showing, seconds: 2));
+            Assert.False(rewarded);
+        }
     }
 
     [Fact]

@@ -56,7 +56,7 @@ public class BackendTests
     }
 
     [Fact]
-    public void CloudLoad_NewerVersionRefused_UnknownFails_EncryptedRead()
+    public void CloudLoad_NewerVersionRefused_UnknownOrNoAnswerFails_EncryptedRead()
     {
         Scene.Start();
         Scene.SignIn();
@@ -66,6 +66,10 @@ public class BackendTests
         Host.Tap("addon Cloud_Load_Warn nobody");
         Assert.True(Scene.Until(Idle));
         Assert.Contains(Text("alert_ralvaren_load_fail"), Scene.Log);
+        Assert.DoesNotContain("[warning]", Scene.Log);
+        Host.Tap("addon Cloud_Load_Warn player_miracle");
+        Scene.Answer(0, null);
+        Assert.True(Idle());
         Assert.DoesNotContain("[warning]", Scene.Log);
 
         Host.Tap("addon Cloud_Load_Warn player_old");

@@ -27,6 +27,27 @@ public class PurchaseTests
     }
 
     [Fact]
+    public void Purchase_NoPayloadOrOpenedTwice_NoShopLeftLoading()
+    {
+        Scene.Start();
+        Host.Tap("addon Purchase");
+        Scene.Answer(200, "{\"success\":false,\"info\":1}");
+        Host.Tap("addon Purchase");
+        Scene.Answer(0, null);
+        Assert.Equal(0, ui.ins.loading.num_loadRequest);
+        Scene.Until(() => false, seconds: 0.5);
+        Assert.DoesNotContain("access_token", Scene.Log);
+
+        Host.Tap("addon Purchase");
+        Assert.True(Scene.Until(WebViewOpen));
+        Host.Tap("addon Purchase");
+        Assert.True(Scene.Until(() => ui.ins.loading.num_loadRequest == 1));
+        Host.Tap("addon onBackKeyDown");
+        Assert.True(Scene.Until(() => Scene.Log.Contains("info : 2")));
+        Assert.Equal(0, ui.ins.loading.num_loadRequest);
+    }
+
+    [Fact]
     public void Purchase_PaidPayloadCallsSuccessWithItsSku()
     {
         Scene.Start();

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -22,6 +24,7 @@ public static class Scene
         Environment.SetEnvironmentVariable("LANG", lang);
         typeof(OneWaySDK).GetField("ready", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         UnityEngine.Advertisements.Advertisement.result = UnityEngine.Advertisements.ShowResult.Finished;
+        OneWaySDK.result = "COMPLETED";
         Backend.Server.Reset();
     }
 
@@ -59,6 +62,13 @@ public static class Scene
     public static void Frames(int count, float deltaTime = 0.02f)
     {
         for (int i = 0; i < count; i++) Host.Frame(deltaTime);
+    }
+
+    // Answers the newest backend request as the network does (status, plain body or null), before the server's own answer.
+    public static void Answer(int status, string body)
+    {
+        var pending = (Dictionary<int, Action<int, string>>)typeof(addon_ralvaren).GetField("request_dict", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(addon.ins.ralvaren);
+        addon.ins.ralvaren.Result(pending.Keys.Max(), status, body == null ? null : MadUtil.MadCrypt.AESEncrypt256(body, addon_ralvaren.ralvarenKey, 32));
     }
 
     public static void SignIn(rank_rule.elem.rank rank = rank_rule.elem.rank.rookie)

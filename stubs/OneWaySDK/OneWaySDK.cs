@@ -6,6 +6,9 @@ public static class OneWaySDK
 {
     private static bool ready;
 
+    // What the next ads report at their finish; a test may set it. "ERROR" is reported through the error event.
+    public static string result = "COMPLETED";
+
     public static event Action<string> onOneWaySDKReadyEvent;
     public static event Action<string> onOneWaySDKDidStartEvent;
     public static event Action<string, string> onOneWaySDKDidFinishEvent;
@@ -27,6 +30,11 @@ public static class OneWaySDK
     public static void showPlacementID(string placementId)
     {
         if (onOneWaySDKDidStartEvent != null) onOneWaySDKDidStartEvent(placementId);
-        Host.Post(() => { if (onOneWaySDKDidFinishEvent != null) onOneWaySDKDidFinishEvent(placementId, "COMPLETED"); });
+        string shown = result;
+        Host.Post(() =>
+        {
+            if (shown == "ERROR") { if (onOneWaySDKDidErrorEvent != null) onOneWaySDKDidErrorEvent(shown, placementId); }
+            else if (onOneWaySDKDidFinishEvent != null) onOneWaySDKDidFinishEvent(placementId, shown);
+        });
     }
 }
