@@ -310,11 +310,11 @@ public class addon_ralvaren : MonoBehaviour {
                     IEnumerable<string> keys = result["item"].Keys;
                     foreach (string key in keys)
                     {
-                        if (data.ins.currecny.dic.ContainsKey(key))
+                        if (data.ins.currency.dic.ContainsKey(key))
 						{
                             pairs.Add(
                                 new CurNumPair(
-                                    data.ins.currecny.Get_Dic(key),
+                                    data.ins.currency.Get_Dic(key),
                                     result["item"][key].AsInt
                                     )
                                 );
@@ -369,9 +369,9 @@ public class addon_ralvaren : MonoBehaviour {
                 foreach (string key in keys)
                 {
                     MyDebug.Log(key);
-                    if (data.ins.currecny.dic.ContainsKey(key))
+                    if (data.ins.currency.dic.ContainsKey(key))
 					{
-                        CurNumPair pair = new CurNumPair(data.ins.currecny.Get_Dic(key), result_getMail["result"][i]["item"][key].AsInt);
+                        CurNumPair pair = new CurNumPair(data.ins.currency.Get_Dic(key), result_getMail["result"][i]["item"][key].AsInt);
                         string message = result_getMail["result"][i]["message"].Value;
                         MyDebug.Log(message);
                         action_reward += delegate { player.ins.mail.Add(pair, message); };

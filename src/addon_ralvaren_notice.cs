@@ -33,7 +33,7 @@ public class addon_ralvaren_notice {
                 string mail_message = gift[id_string]["info"][addon_setting.lang_type_string];
                 foreach(string key_mail in gift[id_string]["reward"].Keys) {
                     int reward_num =gift[id_string]["reward"][key_mail].AsInt;
-                    player.ins.mail.Add(new CurNumPair(data.ins.currecny.Get_Dic(key_mail), reward_num), mail_message);
+                    player.ins.mail.Add(new CurNumPair(data.ins.currency.Get_Dic(key_mail), reward_num), mail_message);
                 }
                 player.ins.www.last_gift_received = Math.Max(id, player.ins.www.last_gift_received);
                 Refresher.UI();

@@ -15,13 +15,13 @@ public class data {
             return dic[key];
         }
     }
-    public currency_table currecny = new currency_table();
+    public currency_table currency = new currency_table();
     public Dictionary<string, data_iap_element> iap = new Dictionary<string, data_iap_element>();
 
     public data() {
         JSONNode currencies = JSON.Parse(Resources.Load<TextAsset>("data_currency").text);
         for (int i = 0; i < currencies.Count; i++)
-            currecny.dic[currencies[i]] = new currency_element { key = currencies[i] };
+            currency.dic[currencies[i]] = new currency_element { key = currencies[i] };
         JSONNode products = JSON.Parse(Resources.Load<TextAsset>("data_iap").text);
         foreach (string name in products.Keys)
             iap[name] = new data_iap_element { name = name, price = (decimal)products[name].AsFloat };

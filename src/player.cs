@@ -103,7 +103,7 @@ public class player {
         mail.box.Clear();
         for (int i = 0; i < save["mail"].Count; i++) {
             JSONNode m = save["mail"][i];
-            mail.box.Add(new KeyValuePair<CurNumPair, string>(new CurNumPair(data.ins.currecny.Get_Dic(m["currency"]), m["num"].AsInt), m["message"]));
+            mail.box.Add(new KeyValuePair<CurNumPair, string>(new CurNumPair(data.ins.currency.Get_Dic(m["currency"]), m["num"].AsInt), m["message"]));
         }
         currency.amount.Clear();
         foreach (string key in save["currency"].Keys)
