@@ -14,8 +14,8 @@ public class addon_ralvaren : MonoBehaviour {
 	public const string serviceName = "girlAdrift";		//서버로 보낸 data임을 구분하기 위한 상품별 구분 코드
 	public const string ralvarenKey = "SERVICE_KEY_PLACEHOLDER";
     public const string SAVEKEY = "SAVE_KEY_PLACEHOLDER";
-	private SimpleJSON_Ex.JSONNode json;
-	private SimpleJSON_Ex.JSONNode json_res;
+	private JSONNode json;
+	private JSONNode json_res;
 	private IEnumerator cor;
 	private Dictionary<int, Action<int, string>> request_dict = new Dictionary<int, Action<int, string>> ();
     [System.NonSerialized]
@@ -31,9 +31,9 @@ public class addon_ralvaren : MonoBehaviour {
 		string ralvaren_header = "serviceName=" + serviceName;
 		string header  = "&function=" + funcName;
 		string body = "&data=" + encodingData;
-		string lang = "&length=" + jsonStr.Length;
+		string length = "&length=" + jsonStr.Length;
 
-		string fullHeader = ralvaren_header + header + body + lang;
+		string fullHeader = ralvaren_header + header + body + length;
 
 		Mad.MadHttpsObject wsObject = Mad.MadHttpsObject.Instance;
 		int _id = wsObject.post(ralvaren_url, fullHeader, Result);
@@ -63,7 +63,7 @@ public class addon_ralvaren : MonoBehaviour {
 		if (resJson != null && resJson.Length > 0) 
 		{
 			string result = resJson;
-			if (responseStatusCode == 200) {
+			if (responseStatusCode == (int)System.Net.HttpStatusCode.OK) {
 
 				result = MadUtil.MadCrypt.AESDecrypt256(resJson, ralvarenKey, ivSize);
 
@@ -224,20 +224,20 @@ public class addon_ralvaren : MonoBehaviour {
                 json_res = JSONNode.Parse(www_data);
 
                 if (json_res["success"].AsBool) {
-                    System.String data_load = json_res["detail"].ToString();
-                    SimpleJSON_Ex.JSONNode save = SimpleJSON_Ex.JSONNode.Parse(data_load);
+                    string data_load = json_res["detail"].ToString();
+                    JSONNode save = JSONNode.Parse(data_load);
 
                     //SAVE KEY 로 컨버팅
                     if(save == null) {
                         data_load = MadUtil.MadCrypt.AESDecrypt256(MadUtil.MadCrypt.Base64Decoding(json_res["detail"].Value), SAVEKEY, ivSize);
-                        save = SimpleJSON_Ex.JSONNode.Parse(data_load);
+                        save = JSONNode.Parse(data_load);
                         MyDebug.Log("SAVE KEY");
                     }
 
                     //서비스 KEY로 컨버팅
                     if (save == null) {
                         data_load = MadUtil.MadCrypt.AESDecrypt256(MadUtil.MadCrypt.Base64Decoding(json_res["detail"].Value), ralvarenKey, ivSize);
-                        save = SimpleJSON_Ex.JSONNode.Parse(data_load);
+                        save = JSONNode.Parse(data_load);
                         MyDebug.Log("RALVAREN KEY");
                     }
 
@@ -302,7 +302,7 @@ public class addon_ralvaren : MonoBehaviour {
 
             if (response_status_code == (int)System.Net.HttpStatusCode.OK && !String.IsNullOrEmpty(www_data)) {
 
-                SimpleJSON_Ex.JSONNode result = SimpleJSON_Ex.JSONNode.Parse(www_data);
+                JSONNode result = JSONNode.Parse(www_data);
                 
                 if (result["success"].AsBool) {
                     List<CurNumPair> pairs = new List<CurNumPair>();
@@ -355,13 +355,13 @@ public class addon_ralvaren : MonoBehaviour {
                 return;
             }
 
-            SimpleJSON_Ex.JSONNode result_getMail = SimpleJSON_Ex.JSONNode.Parse(www_data);
+            JSONNode result_getMail = JSONNode.Parse(www_data);
             if (result_getMail == null) {
                 MyDebug.Log("error");
                 return;
             }
             Action action_reward = null;
-            SimpleJSON_Ex.JSONNode mailIDs = new SimpleJSON_Ex.JSONArray();
+            JSONNode mailIDs = new JSONArray();
             int resultCnt = result_getMail["result"].Count;
             for (int i = 0; i < resultCnt; i++) {
                 mailIDs.Add(result_getMail["result"][i]["mailId"].Value);
@@ -392,7 +392,7 @@ public class addon_ralvaren : MonoBehaviour {
                     MyDebug.Log("error");
                     return;
                 }
-                SimpleJSON_Ex.JSONNode result_confirmMail = SimpleJSON_Ex.JSONNode.Parse(www_data_);
+                JSONNode result_confirmMail = JSONNode.Parse(www_data_);
 
                 if (!result_confirmMail["success"].AsBool) {
                     MyDebug.Log("error");
@@ -420,7 +420,7 @@ public class addon_ralvaren : MonoBehaviour {
 
             if (response_status_code == (int)System.Net.HttpStatusCode.OK && !String.IsNullOrEmpty(www_data)) {
 
-                SimpleJSON_Ex.JSONNode result = SimpleJSON_Ex.JSONNode.Parse(www_data);
+                JSONNode result = JSONNode.Parse(www_data);
 
                 if (result["success"].AsBool) {
 
