@@ -33,7 +33,7 @@ public class addon_ads_oneway : IGarlicInterstitialAdInterface
         };
         OneWaySDK.onOneWaySDKDidStartEvent += placement =>
         {
-            Debug.Log("OneWaySDK start to show placement: " + (string)placement);
+            Debug.Log("OneWaySDK start to show placement: " + placement);
         };
         OneWaySDK.onOneWaySDKDidFinishEvent += (placement, state) =>
         {
@@ -46,7 +46,7 @@ public class addon_ads_oneway : IGarlicInterstitialAdInterface
         };
         OneWaySDK.onOneWaySDKDidErrorEvent += (err, msg) =>
         {
-            Debug.Log("OneWaySDK is err: " + err + ",message:" + msg);;
+            Debug.Log("OneWaySDK is err: " + err + ",message:" + msg);
             if (OnShowFailed != null) OnShowFailed();
             addon.ins.ads.showing = false;
             Refresher.UI();

@@ -38,8 +38,7 @@ public class addon_eu_gdpr : MonoBehaviour
                 PlayerPrefs.Save();
             }
 
-            bool b = (PlayerPrefs.GetInt(GDPR_PRF) == 1);
-            return b;
+            return PlayerPrefs.GetInt(GDPR_PRF) == 1;
         }
 
         set

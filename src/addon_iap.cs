@@ -36,8 +36,7 @@ public class addon_iap : MonoBehaviour
     }
 
     public string localizedPriceString(string name_withoutPrefix) {
-        string result = iap_interface.localizedPriceString(name_withoutPrefix);
-        return result;
+        return iap_interface.localizedPriceString(name_withoutPrefix);
     }
 
     public decimal localizedPrice(string name_withoutPrefix) {
